@@ -1,0 +1,69 @@
+using Microsoft.Win32;
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Xml.Serialization;
+
+namespace RalleRo
+{
+    /// <summary>
+    /// Holds one HardwareConfiguration and saves or loads it as XML. The binary export is done by
+    /// the configuration object itself.
+    /// </summary>
+    public class XapHardwareConfigurationViewModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        public HardwareConfiguration HardConfig = new HardwareConfiguration();
+
+        /**********************************************************/
+        //	 Serialiser le dictionnaire de configuration Hardware
+        //  [REF_TAG.R1.BKBN.3]
+        public void SerializeHardwareConfiguration(string filePathParam)
+        {
+            try
+            {
+                if (filePathParam == null) return;
+                if (filePathParam.Equals("")) return;
+
+                // The second argument false overwrites an existing file.
+                StreamWriter writer = new StreamWriter(filePathParam, false);
+                XmlSerializer serializer = new XmlSerializer(typeof(HardwareConfiguration));
+                serializer.Serialize(writer, HardConfig);
+                writer.Close();                
+            }
+            catch (Exception except)
+            {
+                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + except.Message);
+            }
+        }
+
+        /**********************************************************/
+        //	Charger le dictionnaire de configuration Hardware
+        //  [REF_TAG.R1.BKBN.4]
+        public void LoadHardwareConfiguration(string filePathParam)
+        {
+            try
+            {
+                // A missing or null path returns without touching HardConfig.
+                if (File.Exists(filePathParam) == false) return;
+
+                StreamReader reader = new StreamReader(filePathParam, false);
+                XmlSerializer serializer = new XmlSerializer(typeof(HardwareConfiguration));
+                // HardConfig is replaced by a new instance, so references taken to the old object
+                // do not see the loaded values.
+                HardConfig = (HardwareConfiguration)serializer.Deserialize(reader);
+                reader.Close();
+            }
+            catch (Exception except)
+            {
+                XapLogger.Log("[XapCanConfigurationViewModel].LoadCanConfiguration() : " + except.Message);
+            }
+        }
+
+        //  [REF_TAG.R1.BKBN.7]
+        public void ExportBinary(string filePathParam)
+        {
+            HardConfig.ExportBinary(filePathParam);
+        }
+    }
+}
