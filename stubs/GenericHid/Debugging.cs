@@ -1,0 +1,7 @@
+// Stand-in for the GenericHid USB HID library and for the RTCM module behind it.
+namespace GenericHid
+{
+    public class Debugging
+    {
+    }
+}
