@@ -353,7 +353,7 @@ namespace RTCM_Conf
         public int SetSwitchesOnCAN1
         {
             get { return _bSwitchesOnCAN1; }
-            set { _bSwitchesOnCAN1 = value; OnPropertyChanged("BSwitchesOnCAN1"); }
+            set { _bSwitchesOnCAN1 = value; OnPropertyChanged(nameof(SetSwitchesOnCAN1)); }
         }
 
         //--------------------------------------------------------------------------

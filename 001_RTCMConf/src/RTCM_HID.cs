@@ -322,7 +322,11 @@ namespace RTCM_Conf
 
         public bool GetEEPROM1(UInt16 address, ref byte data)
         {
-            return true;
+            // The byte is read with the 32-byte page that holds it.
+            byte[] page = new byte[32];
+            bool ret = GetEEPROM32((byte)(address / 32), ref page);
+            data = page[address % 32];
+            return ret;
         }
 
         public bool GetStatus(ref byte[] data)
@@ -702,8 +706,7 @@ namespace RTCM_Conf
         public byte GetConfigVersionOnRTCM()
         {
             byte data = 0;
-            // GetEEPROM1 always returns true without reading, so this returns 0 regardless of the
-            // device contents.
+            // A failed read answers 0, which is never a listed version.
             GetEEPROM1(8, ref data);
             return data;
         }

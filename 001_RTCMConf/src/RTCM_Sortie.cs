@@ -274,9 +274,16 @@ namespace RTCM_Conf
                 PropertyChanged(this, new PropertyChangedEventArgs(Property));
         }
 
+        /// <summary>
+        /// Puts a copy of the trigger, labelled as a drop labels it, in the first "--" slot of
+        /// Cmds0; false when no slot is free.
+        /// </summary>
         public bool AddCmd(Trigger t)
         {
-
+            int slot = Cmds0.FindIndex(x => x.displayName == "--");
+            if (slot < 0)
+                return false;
+            Cmds0[slot] = new Trigger(t) { displayName = $"{t.Parent.Name} | {t.Name}" };
             return true;
         }
 
@@ -304,7 +311,7 @@ namespace RTCM_Conf
             set
             {
                 _no_can_state = value;
-                OnPropertyChanged("NoCan");
+                OnPropertyChanged("NoCAN");
             }
         }
 
@@ -334,9 +341,8 @@ namespace RTCM_Conf
 
         public string StartStr
         {
-            // Strips the leading run of letters from the enum name, so SC_AUTO becomes "_AUTO".
-            // The underscore stays because the pattern matches letters only.
-            get { return Regex.Replace(_start.ToString(), "^[a-zA-Z]+", ""); }
+            // Strips the prefix and its underscore from the enum name, so SC_AUTO becomes "AUTO".
+            get { return Regex.Replace(_start.ToString(), "^[a-zA-Z]+_", ""); }
         }
 
         public LatencyTime OCLatency
@@ -559,8 +565,8 @@ namespace RTCM_Conf
         }
 
         /// <summary>
-        /// Reuses the popup window already held in _popup and does not create it, so it must be
-        /// assigned before this call. The Border built here is never attached to that window.
+        /// Creates the popup window in _popup and shows it at the click point. The Border built
+        /// here is never attached to that window.
         /// </summary>
         internal void ShowSubMenu(Canvas overCan, Point posrelative, ListView l)
         {
@@ -620,6 +626,7 @@ namespace RTCM_Conf
             btnOK.Click += RTCM_Sortie_OKClick;
             sp.Children.Add(btnOK);
 
+            _popup = new RTCM_Sortie_Popup(this);
             _popup.Left = position.X;
             _popup.Top = position.Y;
             // The list is dimmed while the popup is open. RTCMSortie_popup_Closed restores full

@@ -132,8 +132,8 @@ namespace RalleRo
                     }
 
                     // on le chiffre !
-                    XapEncryption.EncryptFile($"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xml", $"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.galvoza");
-                    // Only the encrypted .galvoza copy is kept; the plain template is removed.
+                    XapEncryption.EncryptFile($"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xml", $"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xap");
+                    // Only the encrypted .xap copy is kept; the plain template is removed.
                     File.Delete($"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xml");
                 }
                 else
@@ -156,7 +156,7 @@ namespace RalleRo
                     }
 
                     // on le chiffre !
-                    XapEncryption.EncryptFile($"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xml", $"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.galvoza");
+                    XapEncryption.EncryptFile($"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xml", $"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xap");
                     File.Delete($"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xml");
                 }
                 else

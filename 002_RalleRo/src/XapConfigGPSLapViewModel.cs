@@ -145,6 +145,8 @@ namespace RalleRo
                             binWr.Write(Convert.ToInt32(circuit.Inter4.IsValid));
                             binWr.Write(circuit.Inter4.startPointLat);
                             binWr.Write(circuit.Inter4.startPointLong);
+                            binWr.Write(circuit.Inter4.headPointLat);
+                            binWr.Write(circuit.Inter4.headPointLong);
                             // Lap times are sent in milliseconds, so 1 mn 25 s gives 60000 + 25000
                             // = 85000.
                             binWr.Write(Convert.ToInt32(circuit.LapTimeMinMn * 60 * 1000 + circuit.LapTimeMinSec * 1000));
@@ -152,7 +154,7 @@ namespace RalleRo
 
                             // Convert.ToByte throws for values outside 0 to 255, which ends the
                             // export in the catch.
-                            binWr.Write(Convert.ToByte(CircuitConfig[this.CurrentCircuit].GPSLapDelimiter));
+                            binWr.Write(Convert.ToByte(circuit.GPSLapDelimiter));
                         }
 
                         binWr.Close();
