@@ -57,9 +57,6 @@ namespace GenericHid
                         if (request[2] * 32 + 32 <= eeprom.Length)
                             Array.Copy(request, 3, eeprom, request[2] * 32, 32);
                         break;
-                    case 9:
-                        forcedOn.Clear();
-                        break;
                     case 10:
                         if (request[3] == 1)
                             forcedOn.Add(request[2]);
