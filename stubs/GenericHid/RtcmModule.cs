@@ -23,6 +23,8 @@ namespace GenericHid
         private static readonly byte[] eeprom = NewEeprom();
         private static readonly HashSet<int> forcedOn = new HashSet<int>();
         private static byte[] request = new byte[ReportLength];
+        // Whether the last write fitted in the EEPROM, which its answer tells.
+        private static bool written;
 
         private static byte[] NewEeprom()
         {
@@ -50,11 +52,13 @@ namespace GenericHid
                 {
                     case 1:
                         int address = request[2] | (request[3] << 8);
-                        if (address < eeprom.Length)
+                        written = address < eeprom.Length;
+                        if (written)
                             eeprom[address] = request[4];
                         break;
                     case 2:
-                        if (request[2] * 32 + 32 <= eeprom.Length)
+                        written = PageFits(request[2]);
+                        if (written)
                             Array.Copy(request, 3, eeprom, request[2] * 32, 32);
                         break;
                     case 10:
@@ -65,6 +69,11 @@ namespace GenericHid
                         break;
                 }
             }
+        }
+
+        private static bool PageFits(byte page)
+        {
+            return page * 32 + 32 <= eeprom.Length;
         }
 
         /// <summary>
@@ -79,13 +88,11 @@ namespace GenericHid
                 switch (request[1])
                 {
                     case 1:
-                        report[2] = (byte)((request[2] | (request[3] << 8)) < eeprom.Length ? 1 : 0);
-                        break;
                     case 2:
-                        report[2] = (byte)(request[2] * 32 + 32 <= eeprom.Length ? 1 : 0);
+                        report[2] = (byte)(written ? 1 : 0);
                         break;
                     case 4:
-                        if (request[2] * 32 + 32 <= eeprom.Length)
+                        if (PageFits(request[2]))
                         {
                             report[2] = 1;
                             Array.Copy(eeprom, request[2] * 32, report, 3, 32);
