@@ -67,7 +67,7 @@ namespace RTCM_Conf
         private void Read_Click(object sender, RoutedEventArgs e)
         {
             byte[] image = hRTCM.GetConfigFromRTCM(pbTransfer);
-            if (config.UpdateMbdConfigVersion(image))
+            if (image != null && config.UpdateMbdConfigVersion(image))
                 config.ApplyConfig(image);
         }
 

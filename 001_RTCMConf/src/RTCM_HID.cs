@@ -128,11 +128,12 @@ namespace RTCM_Conf
                     // Enable write
                     ret = _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
                     _transferInProgress = false;
+                    LastCMD = CommandesHID.CMD_CONNECT;
 
                     // read back the answer
                     byte[] InputReportBuffer = new Byte[bufferSize + 1];
 
-                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer);
+                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
                     // The module must echo command 6 followed by the identity bytes 'X','A','P';
                     // any other device with the same IDs is rejected.
                     if (ret && (InputReportBuffer[1] == 6) && (InputReportBuffer[2] == 'X') && (InputReportBuffer[3] == 'A') && (InputReportBuffer[4] == 'P'))
@@ -180,6 +181,7 @@ namespace RTCM_Conf
                     // Enable write
                     ret = _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
                     _transferInProgress = false;
+                    LastCMD = CommandesHID.CMD_EEPROM_WRITE;
 
                     // eeprom write time
                     System.Threading.Thread.Sleep(100);
@@ -187,13 +189,12 @@ namespace RTCM_Conf
                     // read back the answer
                     byte[] InputReportBuffer = new Byte[bufferSize + 1];
 
-                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer);
-                    // Byte 1 echoes the command and byte 2 equal to 1 is taken as success; the
-                    // result of the send itself is overwritten here, so only the reply decides.
+                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
+                    // Byte 1 echoes the command and byte 2 equal to 1 is taken as success; a failed
+                    // send fails the write whatever the reply says.
                     if (ret && (InputReportBuffer[1] == 1) && (InputReportBuffer[2] == 1))
                     {
                         ret = true;
-                        LastCMD = CommandesHID.CMD_EEPROM_WRITE;
                     }
                     else
                     {
@@ -239,17 +240,17 @@ namespace RTCM_Conf
                     // Enable write
                     ret = _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
                     _transferInProgress = false;
+                    LastCMD = CommandesHID.CMD_EEPROM_WRITE_PAGE;
 
                     // eeprom write time
                     System.Threading.Thread.Sleep(100);
                     // read back the answer
                     byte[] InputReportBuffer = new Byte[bufferSize + 1];
 
-                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer);
+                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
                     if (ret && (InputReportBuffer[1] == 2) && (InputReportBuffer[2] == 1))
                     {
                         ret = true;
-                        LastCMD = CommandesHID.CMD_EEPROM_WRITE_PAGE;
                     }
                     else
                     {
@@ -287,13 +288,14 @@ namespace RTCM_Conf
                     // Enable write
                     ret = _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
                     _transferInProgress = false;
+                    LastCMD = CommandesHID.CMD_EEPROM_READ_PAGE;
 
                     // eeprom read time
                     System.Threading.Thread.Sleep(100);
                     // read back the answer
                     byte[] InputReportBuffer = new Byte[bufferSize + 1];
 
-                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer);
+                    ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
                     // On success ret is already true from the read and is left as is.
                     if (ret && (InputReportBuffer[1] == 4) && (InputReportBuffer[2] == 1))
                     {
@@ -304,7 +306,6 @@ namespace RTCM_Conf
                         {
                             data[idx] = InputReportBuffer[idx + 3];
                         }
-                        LastCMD = CommandesHID.CMD_EEPROM_READ_PAGE;
                     }
                     else
                     {
@@ -470,9 +471,10 @@ namespace RTCM_Conf
                 String HardwareId = "USB\\VID_" + _myVendorId.ToString("X4") + "&PID_" + _myProductId.ToString("X4");
                 _deviceDetected = false;
 
-                ManagementObjectSearcher search = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PnPEntity");
+                using ManagementObjectSearcher search = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_PnPEntity");
+                using ManagementObjectCollection devices = search.Get();
 
-                foreach (ManagementObject device in search.Get())
+                foreach (ManagementObject device in devices)
                 {
                     // Only presence is checked here; the handle comes from FindTheHid, whose
                     // result is not reflected in the return value.
@@ -480,6 +482,7 @@ namespace RTCM_Conf
                     {
                         _deviceDetected = true;
                     }
+                    device.Dispose();
                 }
 
                 if (_deviceDetected)
@@ -626,8 +629,8 @@ namespace RTCM_Conf
 
                     if (_hidHandle.IsInvalid)
                     {
-                        // On failure _deviceHandleObtained stays true while the handle is invalid,
-                        // so callers will not search again by themselves.
+                        // The next command searches for the device again.
+                        _deviceHandleObtained = false;
                         return false;
                     }
                     else
@@ -751,12 +754,10 @@ namespace RTCM_Conf
                 // The page number is cast to byte, which holds for 4096/32 = 128 pages. A larger
                 // table would wrap page numbers past 255.
                 ret = GetEEPROM32((byte)idx, ref testTab);
-                // The page is copied before the result is checked, so on a failed read the table
-                // receives the previous page's bytes (or zeros for page 0) at that slot, and all
-                // later slots stay zero.
+                // A failed page read gives no table (null), so a partial image is never applied.
                 Array.Copy(testTab, 0, configTab, idx * 32, 32);
                 if (ret == false)
-                    break;
+                    return null;
 
                 Pb.Dispatcher.Invoke(() => Pb.Value =( 3200 * idx ) / configTab.Length, DispatcherPriority.Background);
             }
@@ -767,6 +768,7 @@ namespace RTCM_Conf
         {
             try
             {
+                bool ret = false;
                 if (!_deviceHandleObtained)
                 {
                     _deviceHandleObtained = FindTheHid();
@@ -781,13 +783,13 @@ namespace RTCM_Conf
 
                     _transferInProgress = true;
                     // Enable write
-                    _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
+                    ret = _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
                     _transferInProgress = false;
                     // A short pause lets the module take the command before anything else is sent.
                     System.Threading.Thread.Sleep(10);
                 }
                 LastCMD = CommandesHID.CMD_RESET_MICRO;
-                return true;
+                return ret;
             }
             catch (Exception ex)
             {
@@ -800,6 +802,7 @@ namespace RTCM_Conf
         {
             try
             {
+                bool ret = false;
                 if (!_deviceHandleObtained)
                 {
                     _deviceHandleObtained = FindTheHid();
@@ -818,12 +821,12 @@ namespace RTCM_Conf
                                                         
                     _transferInProgress = true;
                     // Enable write
-                    _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
+                    ret = _myHid.SendOutputReportViaControlTransfer(_hidHandle, OutputReportBuffer);
                     _transferInProgress = false;
                     System.Threading.Thread.Sleep(10);
                 }
                 LastCMD = CommandesHID.CMD_FORCE_OUTPUT;
-                return true;
+                return ret;
             }
             catch (Exception ex)
             {

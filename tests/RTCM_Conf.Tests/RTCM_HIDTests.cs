@@ -67,6 +67,15 @@ namespace RTCM_Conf.Tests
         }
 
         [Fact]
+        public void GetStatus_AfterConnect_AsksForTheStatusAgain()
+        {
+            byte[] status = new byte[126];
+            Assert.True(hid.GetStatus(ref status));
+            Assert.True(hid.Connect());
+            Assert.True(hid.GetStatus(ref status));
+        }
+
+        [Fact]
         public void GetStatusCurrents_EchoesTheCommandAtData1()
         {
             byte[] data = new byte[58];
