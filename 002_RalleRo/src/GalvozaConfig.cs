@@ -120,7 +120,7 @@ namespace RalleRo
             }
             // Any ecuParam other than exactly "No ECU" takes its template from the resource folder
             // named by Directoryparam and stores it encrypted.
-            if (!File.Exists($"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xml"))
+            if (!File.Exists($"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xml") && !File.Exists($"{XapPath.PATH_CONFIGS_DATA}\\{nameParam}.xap"))
             {
                 // creation d'une config ECU
                 if (ecuParam != "No ECU")
@@ -145,7 +145,7 @@ namespace RalleRo
                 }
             }
             // The CAN file sits at the configuration root and is named after the configuration.
-            if (!File.Exists($"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xml"))
+            if (!File.Exists($"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xml") && !File.Exists($"{XapPath.PATH_CONFIGS}\\{nameParam}\\{nameParam}.xap"))
             {
                 // creation d'une config ECU
                 if (ecuParam != "No ECU")

@@ -28,16 +28,16 @@ namespace RalleRo
                 if (filePathParam.Equals(""))
                     return;
 
-                StreamWriter fileVariable = new StreamWriter(filePathParam, false);
+                using StreamWriter fileVariable = new StreamWriter(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(CanConfiguration));
                 xmlSerialize.Serialize(fileVariable, CanConfig);
                 fileVariable.Close();
 
-                // With encryption, the output goes to the path with every ".xml" replaced by
+                // With encryption, the output goes to the path with its extension changed to
                 // ".xap", and the plain XML is then deleted.
                 if (isEncrypted)
                 {
-                    string encryptFilePath = filePathParam.Replace(".xml", ".xap");
+                    string encryptFilePath = Path.ChangeExtension(filePathParam, ".xap");
                     XapEncryption.EncryptFile(filePathParam, encryptFilePath);
                     File.Delete(filePathParam);
                 }
@@ -55,13 +55,13 @@ namespace RalleRo
                 // A null path is not checked here, so Equals throws and the catch only logs it.
                 if (filePathParam.Equals(""))
                     return;
-                String encryptFilePath = filePathParam.Replace(".xml", ".xap");
+                String encryptFilePath = Path.ChangeExtension(filePathParam, ".xap");
                 if (isEncrypted && File.Exists(encryptFilePath))
                 {
                     // Removing the plain file first makes the file read below the one decrypted
                     // from ".xap".
                     File.Delete(filePathParam);
-                    XapEncryption.DecryptFile(filePathParam.Replace(".xml", ".xap"), filePathParam);
+                    XapEncryption.DecryptFile(encryptFilePath, filePathParam);
                 }
                 else if (!isEncrypted && File.Exists(encryptFilePath) && !File.Exists(filePathParam))
                 {
@@ -72,16 +72,16 @@ namespace RalleRo
                     File.Delete(encryptFilePath);
                 }
 
-                StreamReader fileVariable = new StreamReader(filePathParam, false);
+                using StreamReader fileVariable = new StreamReader(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(CanConfiguration));
                 // CanConfig is replaced only if deserializing succeeds. On any exception the
                 // previous configuration stays.
                 CanConfig = (CanConfiguration)xmlSerialize.Deserialize(fileVariable);
                 fileVariable.Close();
 
-                // When isEncrypted, the plain XML is removed after reading, so only the ".xap"
-                // copy stays on disk.
-                if (isEncrypted)
+                // When isEncrypted and a ".xap" copy exists, the plain XML is removed after
+                // reading, so only that copy stays on disk.
+                if (isEncrypted && File.Exists(encryptFilePath))
                 {
                     File.Delete(filePathParam);
                 }

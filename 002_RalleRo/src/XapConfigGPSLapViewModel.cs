@@ -35,7 +35,7 @@ namespace RalleRo
                 if (filePathParam.Equals(""))
                     return;
 
-                StreamWriter fileVariable = new StreamWriter(filePathParam, false);
+                using StreamWriter fileVariable = new StreamWriter(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(ObservableCollection<XapCircuit>));
                 // Only CircuitConfig goes to this file, so CurrentCircuit is not stored here.
                 xmlSerialize.Serialize(fileVariable, CircuitConfig);
@@ -56,7 +56,7 @@ namespace RalleRo
                 if (!File.Exists(filePathParam))
                     return;
 
-                StreamReader fileVariable = new StreamReader(filePathParam, false);
+                using StreamReader fileVariable = new StreamReader(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(ObservableCollection<XapCircuit>));
                 // CircuitConfig is replaced only if deserializing succeeds.
                 CircuitConfig = (ObservableCollection<XapCircuit>)xmlSerialize.Deserialize(fileVariable);

@@ -39,16 +39,16 @@ namespace RalleRo
                 if (filePathParam.Equals(""))
                     return false;
 
-                StreamWriter fileVariable = new StreamWriter(filePathParam, false);
+                using StreamWriter fileVariable = new StreamWriter(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(ObservableCollection<XapDataVals>));
                 xmlSerialize.Serialize(fileVariable, ListeDataTable);
                 fileVariable.Close();
 
                 if (isEncrypted)
                 {
-                    // The encrypted output goes to the path with every ".xml" replaced by ".xap",
+                    // The encrypted output goes to the path with its extension changed to ".xap",
                     // and the plain XML is then deleted.
-                    string encryptFilePath = filePathParam.Replace(".xml", ".xap");
+                    string encryptFilePath = Path.ChangeExtension(filePathParam, ".xap");
                     XapEncryption.EncryptFile(filePathParam, encryptFilePath);
                     File.Delete(filePathParam);
                 }
@@ -72,11 +72,11 @@ namespace RalleRo
             {
                 if (filePathParam.Equals(""))
                     return;
-                String encryptFilePath = filePathParam.Replace(".xml", ".xap");
+                String encryptFilePath = Path.ChangeExtension(filePathParam, ".xap");
                 if (isEncrypted && File.Exists(encryptFilePath))
                 {
                     File.Delete(filePathParam);
-                    XapEncryption.DecryptFile(filePathParam.Replace(".xml", ".xap"), filePathParam);
+                    XapEncryption.DecryptFile(encryptFilePath, filePathParam);
                 }
                 else if (!isEncrypted && File.Exists(encryptFilePath) && !File.Exists(filePathParam))
                 {
@@ -87,13 +87,14 @@ namespace RalleRo
                     File.Delete(encryptFilePath);
                 }
 
-                StreamReader fileVariable = new StreamReader(filePathParam, false);
+                using StreamReader fileVariable = new StreamReader(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(ObservableCollection<XapDataVals>));
                 // ListeDataTable is replaced only if deserializing succeeds.
                 ListeDataTable = (ObservableCollection<XapDataVals>)xmlSerialize.Deserialize(fileVariable);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeDataTable)));
                 fileVariable.Close();
 
-                if (isEncrypted)
+                if (isEncrypted && File.Exists(encryptFilePath))
                 {
                     File.Delete(filePathParam);
                 }

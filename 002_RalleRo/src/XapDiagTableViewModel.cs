@@ -30,7 +30,7 @@ namespace RalleRo
                 if (filePathParam.Equals(""))
                     return;
 
-                StreamWriter fileVariable = new StreamWriter(filePathParam, false);
+                using StreamWriter fileVariable = new StreamWriter(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(ObservableCollection<XapDiagVals>));
                 xmlSerialize.Serialize(fileVariable, ListeDiagTable);
                 fileVariable.Close();
@@ -50,9 +50,10 @@ namespace RalleRo
                 if (!File.Exists(filePathParam))
                     return;
 
-                StreamReader fileVariable = new StreamReader(filePathParam, false);
+                using StreamReader fileVariable = new StreamReader(filePathParam, false);
                 XmlSerializer xmlSerialize = new XmlSerializer(typeof(ObservableCollection<XapDiagVals>));
                 ListeDiagTable = (ObservableCollection<XapDiagVals>)xmlSerialize.Deserialize(fileVariable);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeDiagTable)));
                 fileVariable.Close();
 
             }

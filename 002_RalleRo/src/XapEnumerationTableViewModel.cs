@@ -18,23 +18,25 @@ namespace RalleRo
         public ObservableCollection<XapEnumerationVals> ListeEnumerationTable { get; set; } = new ObservableCollection<XapEnumerationVals>();
 
         //  [REF_TAG.R1.ALEREF.22]
-        public void SerializeEnumerationTable(string filePathParam)
+        public bool SerializeEnumerationTable(string filePathParam)
         {
             try
             {
-                if (filePathParam == null) return;
-                if (filePathParam.Equals("")) return;
+                if (filePathParam == null) return false;
+                if (filePathParam.Equals("")) return false;
 
                 // The second argument false overwrites any existing file instead of appending to
                 // it.
-                StreamWriter writer = new StreamWriter(filePathParam, false);
+                using StreamWriter writer = new StreamWriter(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapEnumerationVals>));
                 serializer.Serialize(writer, ListeEnumerationTable);
                 writer.Close();
+                return true;
             }
             catch (Exception except)
             {
                 XapLogger.Log("[XapAlertMsgTableViewModel].SerializeAlertMsgTable() : " + except.Message);
+                return false;
             }
         }
 
@@ -46,11 +48,12 @@ namespace RalleRo
                 // A missing or null path returns silently and leaves the current table in place.
                 if (File.Exists(filePathParam) == false) return;
 
-                StreamReader reader = new StreamReader(filePathParam, false);
+                using StreamReader reader = new StreamReader(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapEnumerationVals>));
-                // The property gets a new collection instance, so anything holding the previous
-                // reference keeps the old rows.
+                // The property gets a new collection instance and says so to bound views; anything
+                // holding the previous reference keeps the old rows.
                 ListeEnumerationTable = (ObservableCollection<XapEnumerationVals>)serializer.Deserialize(reader);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeEnumerationTable)));
                 reader.Close();
             }
             catch (Exception except)

@@ -18,22 +18,24 @@ namespace RalleRo
         /**********************************************************/
         //	 Serialiser le dictionnaire de configuration Hardware
         //  [REF_TAG.R1.BKBN.3]
-        public void SerializeHardwareConfiguration(string filePathParam)
+        public bool SerializeHardwareConfiguration(string filePathParam)
         {
             try
             {
-                if (filePathParam == null) return;
-                if (filePathParam.Equals("")) return;
+                if (filePathParam == null) return false;
+                if (filePathParam.Equals("")) return false;
 
                 // The second argument false overwrites an existing file.
-                StreamWriter writer = new StreamWriter(filePathParam, false);
+                using StreamWriter writer = new StreamWriter(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(HardwareConfiguration));
                 serializer.Serialize(writer, HardConfig);
                 writer.Close();                
+                return true;
             }
             catch (Exception except)
             {
                 XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + except.Message);
+                return false;
             }
         }
 
@@ -47,7 +49,7 @@ namespace RalleRo
                 // A missing or null path returns without touching HardConfig.
                 if (File.Exists(filePathParam) == false) return;
 
-                StreamReader reader = new StreamReader(filePathParam, false);
+                using StreamReader reader = new StreamReader(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(HardwareConfiguration));
                 // HardConfig is replaced by a new instance, so references taken to the old object
                 // do not see the loaded values.

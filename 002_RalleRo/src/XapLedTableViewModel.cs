@@ -30,7 +30,7 @@ namespace RalleRo
                 if (filePathParam == null) return;
                 if (filePathParam.Equals("")) return;
 
-                StreamWriter ledTableWriter = new StreamWriter(filePathParam, false);
+                using StreamWriter ledTableWriter = new StreamWriter(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
                 serializer.Serialize(ledTableWriter, ListeLedTable);
                 ledTableWriter.Close();
@@ -40,12 +40,12 @@ namespace RalleRo
                 // "cfg_Led_Act.xml". Without ".xml", Substring throws after the LED file has
                 // already been written.
                 String temp = filePathParam.Substring(0, filePathParam.IndexOf(".xml"));
-                StreamWriter btnTableWriter = new StreamWriter(temp + "_b.xml", false);
+                using StreamWriter btnTableWriter = new StreamWriter(temp + "_b.xml", false);
                 XmlSerializer serializerBtn = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
                 serializerBtn.Serialize(btnTableWriter, ListeButtonTable);
                 btnTableWriter.Close();
 
-                StreamWriter ledActTableWriter = new StreamWriter(temp + "_Led_Act.xml", false);
+                using StreamWriter ledActTableWriter = new StreamWriter(temp + "_Led_Act.xml", false);
                 XmlSerializer serializerLedAct = new XmlSerializer(typeof(ObservableCollection<XapLedActivationParam>));
                 serializerLedAct.Serialize(ledActTableWriter, ListeLedActivationTable);
                 ledActTableWriter.Close();
@@ -63,19 +63,21 @@ namespace RalleRo
             {
                 if (File.Exists(filePathParam) == false) return;
 
-                StreamReader ledTableReader = new StreamReader(filePathParam, false);
+                using StreamReader ledTableReader = new StreamReader(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
                 // The tables are replaced one at a time. A failure on a later file leaves the new
                 // LED list next to the old button and activation lists.
                 ListeLedTable = (ObservableCollection<XapLedVals>)serializer.Deserialize(ledTableReader);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeLedTable)));
                 ledTableReader.Close();
 
                 String temp = filePathParam.Substring(0, filePathParam.IndexOf(".xml"));
                 // The button file is required. If it is missing, the exception is logged and
                 // loading stops here.
-                StreamReader btnTableReader = new StreamReader(temp + "_b.xml", false);
+                using StreamReader btnTableReader = new StreamReader(temp + "_b.xml", false);
                 XmlSerializer serializerB = new XmlSerializer(typeof(ObservableCollection<XapLedVals>));
                 ListeButtonTable = (ObservableCollection<XapLedVals>)serializerB.Deserialize(btnTableReader);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeButtonTable)));
                 btnTableReader.Close();
 
                 // The activation file is optional. When it is absent, the current list is emptied
@@ -85,9 +87,10 @@ namespace RalleRo
                     ListeLedActivationTable.Clear();
                     return;
                 }
-                StreamReader ledActTableReader = new StreamReader(temp + "_Led_Act.xml", false);
+                using StreamReader ledActTableReader = new StreamReader(temp + "_Led_Act.xml", false);
                 XmlSerializer serializerLA = new XmlSerializer(typeof(ObservableCollection<XapLedActivationParam>));
                 ListeLedActivationTable = (ObservableCollection<XapLedActivationParam>)serializerLA.Deserialize(ledActTableReader);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeLedActivationTable)));
                 ledActTableReader.Close();
             }
             catch (Exception except)

@@ -31,7 +31,7 @@ namespace RalleRo
                 if (filePathParam == null) return;
                 if (filePathParam.Equals("")) return;
 
-                StreamWriter writer = new StreamWriter(filePathParam, false);
+                using StreamWriter writer = new StreamWriter(filePathParam, false);
                 // XmlSerializer cannot handle Dictionary, so the pairs become XapDicoItem entries
                 // under a root element named "items". LoadDataTable must use the same root name.
                 XmlSerializer serializer = new XmlSerializer(typeof(XapDicoItem[]), new XmlRootAttribute { ElementName = "items" });
@@ -57,11 +57,12 @@ namespace RalleRo
                 // as it was.
                 if (filePathParam.Equals("")) return;
 
-                StreamReader reader = new StreamReader(filePathParam, false);
+                using StreamReader reader = new StreamReader(filePathParam, false);
                 XmlSerializer serializer = new XmlSerializer(typeof(XapDicoItem[]), new XmlRootAttribute { ElementName = "items" });
                 // A duplicate id makes ToDictionary throw. The current table is then kept and the
                 // error is logged.
                 ListeRTCMDataTable = ((XapDicoItem[])serializer.Deserialize(reader)).ToDictionary(i => i.id, i => i.value);
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ListeRTCMDataTable)));
                 reader.Close();
             }
             catch (Exception except)

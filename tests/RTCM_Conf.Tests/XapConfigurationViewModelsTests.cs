@@ -49,6 +49,20 @@ namespace RTCM_Conf.Tests
         }
 
         [Fact]
+        public void CanConfiguration_LoadEncryptedWithOnlyThePlain_ReadsAndKeepsIt()
+        {
+            XapCanConfigurationViewModel can = new XapCanConfigurationViewModel();
+            can.CanConfig.FrameIds.Add(0x200);
+            can.SerializeCanConfiguration(PathOf("can.xml"), false);
+
+            XapCanConfigurationViewModel loaded = new XapCanConfigurationViewModel();
+            loaded.LoadCanConfiguration(PathOf("can.xml"), true);
+
+            Assert.Equal(0x200, Assert.Single(loaded.CanConfig.FrameIds));
+            Assert.Equal(new[] { "can.xml" }, Files());
+        }
+
+        [Fact]
         public void HardwareConfiguration_SavesLoadsAndExports()
         {
             XapHardwareConfigurationViewModel hardware = new XapHardwareConfigurationViewModel();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
@@ -28,8 +29,11 @@ namespace RTCM_Conf.Tests
             Assert.True(Table(new XapDataVals { Name = "RPM", Max = 9000, Sign = eSigned.SIGNED }).SerializeDataTable(path, false));
 
             XapDataTableViewModel loaded = new XapDataTableViewModel();
+            List<string> changed = new List<string>();
+            loaded.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             loaded.LoadDataTable(path, false);
 
+            Assert.Equal(new[] { "ListeDataTable" }, changed);
             XapDataVals row = Assert.Single(loaded.ListeDataTable);
             Assert.Equal("RPM", row.Name);
             Assert.Equal(9000, row.Max);
@@ -62,6 +66,19 @@ namespace RTCM_Conf.Tests
             loaded.LoadDataTable(path, false);
 
             Assert.Equal("NEW", Assert.Single(loaded.ListeDataTable).Name);
+            Assert.Equal(new[] { "data.xml" }, Files());
+        }
+
+        [Fact]
+        public void Load_EncryptedWithOnlyThePlain_ReadsAndKeepsIt()
+        {
+            string path = PathOf("data.xml");
+            Table(new XapDataVals { Name = "RPM" }).SerializeDataTable(path, false);
+
+            XapDataTableViewModel loaded = new XapDataTableViewModel();
+            loaded.LoadDataTable(path, true);
+
+            Assert.Equal("RPM", Assert.Single(loaded.ListeDataTable).Name);
             Assert.Equal(new[] { "data.xml" }, Files());
         }
 

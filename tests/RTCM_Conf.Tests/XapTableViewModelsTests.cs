@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -24,7 +25,10 @@ namespace RTCM_Conf.Tests
             table.SerializeDiagTable(PathOf("diag.xml"));
 
             XapDiagTableViewModel loaded = new XapDiagTableViewModel();
+            List<string> changed = new List<string>();
+            loaded.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             loaded.LoadDiagTable(PathOf("diag.xml"));
+            Assert.Equal(new[] { "ListeDiagTable" }, changed);
             Assert.Equal("Low oil", Assert.Single(loaded.ListeDiagTable).Description);
 
             Assert.True(loaded.ExportBinary(PathOf("diag")));
@@ -50,7 +54,10 @@ namespace RTCM_Conf.Tests
             Assert.Equal(new[] { "cfg.xml", "cfg_Led_Act.xml", "cfg_b.xml" }, Files().OrderBy(name => name, StringComparer.Ordinal));
 
             XapLedTableViewModel loaded = new XapLedTableViewModel();
+            List<string> changed = new List<string>();
+            loaded.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             loaded.LoadLedTable(PathOf("cfg.xml"));
+            Assert.Equal(new[] { "ListeLedTable", "ListeButtonTable", "ListeLedActivationTable" }, changed);
             Assert.Equal(7, Assert.Single(loaded.ListeLedTable).Priority);
             Assert.Equal(1, Assert.Single(loaded.ListeButtonTable).Type);
             Assert.Equal(16, Assert.Single(loaded.ListeLedActivationTable).Led16);
@@ -86,7 +93,10 @@ namespace RTCM_Conf.Tests
             table.SerializeEnumerationTable(PathOf("enum.xml"));
 
             XapEnumerationTableViewModel loaded = new XapEnumerationTableViewModel();
+            List<string> changed = new List<string>();
+            loaded.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             loaded.LoadEnumerationTable(PathOf("enum.xml"));
+            Assert.Equal(new[] { "ListeEnumerationTable" }, changed);
             Assert.Equal("Last", Assert.Single(loaded.ListeEnumerationTable).Text10);
 
             Assert.True(loaded.ExportBinary(PathOf("enum")));
@@ -107,7 +117,10 @@ namespace RTCM_Conf.Tests
             Assert.Equal("items", XDocument.Load(PathOf("rtcm.xml")).Root.Name.LocalName);
 
             XapRTCMDataTableViewModel loaded = new XapRTCMDataTableViewModel();
+            List<string> changed = new List<string>();
+            loaded.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             loaded.LoadDataTable(PathOf("rtcm.xml"));
+            Assert.Equal(new[] { "ListeRTCMDataTable" }, changed);
             Assert.Equal(new[] { 1, 5 }, loaded.ListeRTCMDataTable.Keys);
             Assert.Equal("C", Assert.Single(loaded.ListeRTCMDataTable[5]).Name);
 
