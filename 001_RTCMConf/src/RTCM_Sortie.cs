@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;
 using System.ComponentModel;
+using RalleRo;
 
 namespace RTCM_Conf
 {
@@ -511,6 +512,8 @@ namespace RTCM_Conf
                     adr[0] = 1;
                     break;
                 case START_CONDITION.SC_CMD:
+                    // Command start: the first of the command banks, so it differs from inactive.
+                    adr[0] = (Byte)START_CONFIG.SCFG_PHYS;
                     break;
             }
             // Enum casts to Byte keep only the low 8 bits, so every enum packed here must have
@@ -781,7 +784,7 @@ namespace RTCM_Conf
         #region Popup Events
         /// <summary>
         /// Clears first, so calling again rebuilds the panel instead of appending to it. Any
-        /// exception is swallowed, which can leave the panel partly built.
+        /// exception is logged, and can leave the panel partly built.
         /// </summary>
         public void InitialiseTriggerPanel(StackPanel sp, Trigger trig)
         {
@@ -833,7 +836,10 @@ namespace RTCM_Conf
                     sp.Children.Add(trashrow);
                 }
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                XapLogger.Log("[RTCM_Sortie].InitialiseTriggerPanel() : " + e.Message);
+            }
         }
         private void Bs_MouseLeave(object sender, MouseEventArgs e)
         {

@@ -139,11 +139,12 @@ namespace RTCM_Conf
             }
 
             // The timer keeps ticking while the window is open, so the lists are rebuilt
-            // repeatedly even when nothing has changed.
+            // repeatedly even when nothing has changed. It stops when the window closes.
             TriggerTimer = new DispatcherTimer();
             TriggerTimer.Tick += UpdateListesCommandes;
             TriggerTimer.Interval = TimeSpan.FromMilliseconds(200);
             TriggerTimer.Start();
+            Closed += (sender, e) => TriggerTimer.Stop();
 
         }
 
@@ -184,6 +185,7 @@ namespace RTCM_Conf
         /// </summary>
         private void LstCmds0_Drop(object sender, DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent(typeof(Trigger))) return;
             int dropIndex = -1;
             for (int i = 0; i < this.Sortie.Cmds0.Count; i++)
             {
@@ -196,8 +198,8 @@ namespace RTCM_Conf
                 }
             }
             // The dropped trigger is copied, so the item in the source list is left untouched and
-            // each slot owns its own instance. The data must carry a Trigger with a non-null
-            // Parent, or the cast or the displayName line throws.
+            // each slot owns its own instance. A drop that carries no Trigger, such as text or a
+            // file, is ignored above; the Trigger must have a non-null Parent.
             Trigger trigger = new Trigger((Trigger)e.Data.GetData(typeof(Trigger)));
             trigger.displayName = $"{trigger.Parent.Name} | {trigger.Name}";
             // A drop is accepted only while the list still holds at least one "--" slot and the
@@ -216,6 +218,7 @@ namespace RTCM_Conf
 
         private void LstCmds1_Drop(object sender, DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent(typeof(Trigger))) return;
             int dropIndex = -1;
             for (int i = 0; i < this.Sortie.Cmds1.Count; i++)
             {
@@ -239,6 +242,7 @@ namespace RTCM_Conf
 
         private void LstCmds2_Drop(object sender, DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent(typeof(Trigger))) return;
             int dropIndex = -1;
             for (int i = 0; i < this.Sortie.Cmds2.Count; i++)
             {
@@ -262,6 +266,7 @@ namespace RTCM_Conf
 
         private void LstCmds3_Drop(object sender, DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent(typeof(Trigger))) return;
             int dropIndex = -1;
             for (int i = 0; i < this.Sortie.Cmds3.Count; i++)
             {
@@ -538,15 +543,17 @@ namespace RTCM_Conf
 
 
         /// <summary>
-        /// A right double-click clears the selected slot to "--" without removing it. SelectedIndex
-        /// is used against Cmds0, which relies on the ListView items matching that list one to one.
+        /// A right double-click clears the slot under the cursor to "--" without removing it. Its
+        /// index is used against Cmds0, which relies on the ListView items matching that list one
+        /// to one.
         /// </summary>
         private void LstCmds0_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == MouseButton.Right && (LstCmds0.SelectedItem != null))
+            int slot = LstCmds0.Items.IndexOf(LstCmds0.ContainerFromElement((DependencyObject)e.OriginalSource));
+            if (e.ChangedButton == MouseButton.Right && slot >= 0)
             {
 
-                this.Sortie.Cmds0[LstCmds0.SelectedIndex].displayName = "--";
+                this.Sortie.Cmds0[slot].displayName = "--";
                 MajCommandes();
 
             }
@@ -554,27 +561,30 @@ namespace RTCM_Conf
 
         private void LstCmds1_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == MouseButton.Right && (LstCmds1.SelectedItem != null))
+            int slot = LstCmds1.Items.IndexOf(LstCmds1.ContainerFromElement((DependencyObject)e.OriginalSource));
+            if (e.ChangedButton == MouseButton.Right && slot >= 0)
             {
-                this.Sortie.Cmds1[LstCmds1.SelectedIndex].displayName = "--";
+                this.Sortie.Cmds1[slot].displayName = "--";
                 MajCommandes();
             }
         }
 
         private void LstCmds2_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == MouseButton.Right && (LstCmds2.SelectedItem != null))
+            int slot = LstCmds2.Items.IndexOf(LstCmds2.ContainerFromElement((DependencyObject)e.OriginalSource));
+            if (e.ChangedButton == MouseButton.Right && slot >= 0)
             {
-                this.Sortie.Cmds2[LstCmds2.SelectedIndex].displayName = "--";
+                this.Sortie.Cmds2[slot].displayName = "--";
                 MajCommandes();
             }
         }
 
         private void LstCmds3_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (e.ChangedButton == MouseButton.Right && (LstCmds3.SelectedItem != null))
+            int slot = LstCmds3.Items.IndexOf(LstCmds3.ContainerFromElement((DependencyObject)e.OriginalSource));
+            if (e.ChangedButton == MouseButton.Right && slot >= 0)
             {
-                this.Sortie.Cmds3[LstCmds3.SelectedIndex].displayName = "--";
+                this.Sortie.Cmds3[slot].displayName = "--";
                 MajCommandes();
             }
         }
@@ -881,6 +891,7 @@ namespace RTCM_Conf
             {
                 ContextMenuListe = Sortie.Cmds0;
                 ContextMenuListeView = LstCmds0;
+                indexContextMenu = -1;
                 for (int i = 0; i < this.Sortie.Cmds0.Count; i++)
                 {
                     ListBoxItem item = this.LstCmds0.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
@@ -892,9 +903,8 @@ namespace RTCM_Conf
                     }
                 }
 
-                // indexContextMenu keeps its last value when the cursor is over no slot, so this
-                // can open a menu for a slot clicked earlier; with -1 the indexer throws and the
-                // empty catch swallows it, so no menu opens.
+                // indexContextMenu stays -1 when the cursor is over no slot; the indexer then
+                // throws and the empty catch swallows it, so no menu opens.
                 if (!this.Sortie.Cmds0[indexContextMenu].displayName.Contains("--"))
                 {
                     ContextMenu cm = new ContextMenu();
@@ -931,6 +941,7 @@ namespace RTCM_Conf
             {
                 ContextMenuListe = Sortie.Cmds1;
                 ContextMenuListeView = LstCmds1;
+                indexContextMenu = -1;
                 for (int i = 0; i < this.Sortie.Cmds1.Count; i++)
                 {
                     ListBoxItem item = this.LstCmds1.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
@@ -977,6 +988,7 @@ namespace RTCM_Conf
             {
                 ContextMenuListe = Sortie.Cmds2;
                 ContextMenuListeView = LstCmds2;
+                indexContextMenu = -1;
                 for (int i = 0; i < this.Sortie.Cmds2.Count; i++)
                 {
                     ListBoxItem item = this.LstCmds2.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
@@ -1024,6 +1036,7 @@ namespace RTCM_Conf
             {
                 ContextMenuListe = Sortie.Cmds3;
                 ContextMenuListeView = LstCmds3;
+                indexContextMenu = -1;
                 for (int i = 0; i < this.Sortie.Cmds3.Count; i++)
                 {
                     ListBoxItem item = this.LstCmds3.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
