@@ -17,7 +17,6 @@ namespace RalleRo
         public event PropertyChangedEventHandler PropertyChanged;
         public ObservableCollection<XapEnumerationVals> ListeEnumerationTable { get; set; } = new ObservableCollection<XapEnumerationVals>();
 
-        //  [REF_TAG.R1.ALEREF.22]
         public bool SerializeEnumerationTable(string filePathParam)
         {
             try
@@ -40,7 +39,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.ALEREF.26]
         public void LoadEnumerationTable(string filePathParam)
         {
             try
@@ -62,7 +60,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.ALEREF.24]
         public bool ExportBinary(string filePathParam)
         {
             // Writes to filePathParam plus ".bin" and replaces any existing file. Returns false on

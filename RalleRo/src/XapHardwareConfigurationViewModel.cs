@@ -17,7 +17,6 @@ namespace RalleRo
 
         /**********************************************************/
         //	 Serialiser le dictionnaire de configuration Hardware
-        //  [REF_TAG.R1.BKBN.3]
         public bool SerializeHardwareConfiguration(string filePathParam)
         {
             try
@@ -41,7 +40,6 @@ namespace RalleRo
 
         /**********************************************************/
         //	Charger le dictionnaire de configuration Hardware
-        //  [REF_TAG.R1.BKBN.4]
         public void LoadHardwareConfiguration(string filePathParam)
         {
             try
@@ -62,7 +60,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.BKBN.7]
         public void ExportBinary(string filePathParam)
         {
             HardConfig.ExportBinary(filePathParam);

@@ -22,7 +22,6 @@ namespace RalleRo
         public ObservableCollection<XapLedActivationParam> ListeLedActivationTable { get; set; } = new ObservableCollection<XapLedActivationParam>();
         //**********************/ LED /*************************/
         //	Serialiser dans un fichier XML
-        //  [REF_TAG.R1.BKBN.3]
         public void SerializeLedTable(string filePathParam)
         {
             try
@@ -56,7 +55,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.BKBN.4]
         public void LoadLedTable(string filePathParam)
         {
             try
@@ -99,7 +97,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.BKBN.6]
         public bool ExportBinary(string filePathParam)
         {
             byte[] stringByteArray = new byte[16];

@@ -22,7 +22,6 @@ namespace RalleRo
         private byte[] key = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
         private byte[] iv = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
         DESCryptoServiceProvider des = new DESCryptoServiceProvider();
-        //  [REF_TAG.R1.ENTRY.3]
         public void SerializeDataTable(string filePathParam)
         {
             try
@@ -48,7 +47,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.ENTRY.4]
         public void LoadDataTable(string filePathParam)
         {
             try
@@ -71,7 +69,6 @@ namespace RalleRo
             }
         }
 
-        //  [REF_TAG.R1.ENTRY.6]
         public void ExportBinary(string filePathParam)
         {
             // Writes to filePathParam plus ".bin" and replaces any existing file. Failures are
