@@ -43,7 +43,7 @@ namespace RalleRo
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + e.Message);
+                XapLogger.Log("[XapConfigGPSLapViewModel].SerializeCircuitConfiguration() : " + e.Message);
             }
         }
 
@@ -65,7 +65,7 @@ namespace RalleRo
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].LoadCanConfiguration() : " + e.Message);
+                XapLogger.Log("[XapConfigGPSLapViewModel].LoadCircuitConfiguration() : " + e.Message);
             }
         }
 

@@ -56,7 +56,7 @@ namespace RalleRo
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + e.Message);
+                XapLogger.Log("[XapDataTableViewModel].SerializeDataTable() : " + e.Message);
                 return false;
             }
         }
@@ -105,7 +105,7 @@ namespace RalleRo
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].LoadDataTable() : " + e.Message);
+                XapLogger.Log("[XapDataTableViewModel].LoadDataTable() : " + e.Message);
             }
         }
 

@@ -34,7 +34,7 @@ namespace RalleRo
             }
             catch (Exception except)
             {
-                XapLogger.Log("[XapAlertMsgTableViewModel].SerializeAlertMsgTable() : " + except.Message);
+                XapLogger.Log("[XapEnumerationTableViewModel].SerializeEnumerationTable() : " + except.Message);
                 return false;
             }
         }
@@ -56,7 +56,7 @@ namespace RalleRo
             }
             catch (Exception except)
             {
-                XapLogger.Log("[XapAlertMsgTableViewModel].LoadAlertMsgTable() : " + except.Message);
+                XapLogger.Log("[XapEnumerationTableViewModel].LoadEnumerationTable() : " + except.Message);
             }
         }
 
@@ -155,7 +155,7 @@ namespace RalleRo
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapAlertMsgTableViewModel].ExportBinary() : " + e.Message);
+                XapLogger.Log("[XapEnumerationTableViewModel].ExportBinary() : " + e.Message);
                 return (false);
             }
         }

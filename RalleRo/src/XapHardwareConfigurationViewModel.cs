@@ -33,7 +33,7 @@ namespace RalleRo
             }
             catch (Exception except)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + except.Message);
+                XapLogger.Log("[XapHardwareConfigurationViewModel].SerializeHardwareConfiguration() : " + except.Message);
                 return false;
             }
         }
@@ -56,7 +56,7 @@ namespace RalleRo
             }
             catch (Exception except)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].LoadCanConfiguration() : " + except.Message);
+                XapLogger.Log("[XapHardwareConfigurationViewModel].LoadHardwareConfiguration() : " + except.Message);
             }
         }
 

@@ -43,7 +43,7 @@ namespace RalleRo
             }
             catch (Exception except)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].SerializeCanConfiguration() : " + except.Message);
+                XapLogger.Log("[XapRTCMDataTableViewModel].SerializeDataTable() : " + except.Message);
             }
         }
 
@@ -65,7 +65,7 @@ namespace RalleRo
             }
             catch (Exception except)
             {
-                XapLogger.Log("[XapCanConfigurationViewModel].LoadDataTable() : " + except.Message);
+                XapLogger.Log("[XapRTCMDataTableViewModel].LoadDataTable() : " + except.Message);
             }
         }
 
@@ -171,7 +171,7 @@ namespace RalleRo
             }
             catch (Exception e)
             {
-                XapLogger.Log("[XapDataTableViewModel].ExportBinary() : " + e.Message);
+                XapLogger.Log("[XapRTCMDataTableViewModel].ExportBinary() : " + e.Message);
             }
         }
 
