@@ -138,17 +138,17 @@ namespace RTCM_Conf
         {
             Byte[] adr = new Byte[32];
 
-            adr[0] = (Byte)Commande;
-            adr[2] = (Byte)(Tempo & 0xFF);
-            adr[3] = (Byte)((Tempo >> 8) & 0xFF);
-            adr[4] = (Byte)((Tempo >> 16) & 0xFF);
-            adr[5] = (Byte)((Tempo >> 24) & 0xFF);
+            adr[RTCM_Config.COMMAND_FILTER] = (Byte)Commande;
+            adr[RTCM_Config.COMMAND_TIMER] = (Byte)(Tempo & 0xFF);
+            adr[RTCM_Config.COMMAND_TIMER + 1] = (Byte)((Tempo >> 8) & 0xFF);
+            adr[RTCM_Config.COMMAND_TIMER + 2] = (Byte)((Tempo >> 16) & 0xFF);
+            adr[RTCM_Config.COMMAND_TIMER + 3] = (Byte)((Tempo >> 24) & 0xFF);
             for (int i = 0; i < 14 && i < UserName.Length; i++)
             {
-                adr[14 + i] = (Byte)UserName[i];
+                adr[RTCM_Config.COMMAND_LABEL + i] = (Byte)UserName[i];
             }
-            adr[28] = (Byte)NbFlash;
-            adr[29] = (Byte)RatioFlash;
+            adr[RTCM_Config.PULSE_NUMBER] = (Byte)NbFlash;
+            adr[RTCM_Config.PULSE_RATIO] = (Byte)RatioFlash;
 
             return adr;
         }

@@ -28,7 +28,7 @@ namespace RTCM_Conf
         public static readonly byte[] tabVERSIONS = { 1, 2 };
 
         // Configuration image layout
-        private const int CONFIG_SIZE = 4096;
+        internal const int CONFIG_SIZE = 4096;
 
         /// <summary>
         /// Header bytes 2, 3, 6, 7, 8, 10 and 11 hold the element counts and the configuration
@@ -38,7 +38,7 @@ namespace RTCM_Conf
         private const int NB_CHANNELS_MP = 3;
         private const int NB_ACTION_VIRTUAL = 6;
         private const int NB_ACTION_CAN = 7;
-        private const int CONFIG_VERSION = 8;
+        internal const int CONFIG_VERSION = 8;
         private const int NB_ACTION_PHYS = 10;
         private const int NB_CHANNELS_HP = 11;
 
@@ -65,32 +65,32 @@ namespace RTCM_Conf
         private const int NB_MAX_CMD_CAN = 16;
 
         // Command block offsets
-        private const int COMMAND_FILTER = 0;
+        internal const int COMMAND_FILTER = 0;
         /// <summary>
         /// The timer takes 4 bytes, low first, at offsets 2 to 5. The label takes 14 bytes at
         /// offsets 14 to 27, padded with NULs.
         /// </summary>
-        private const int COMMAND_TIMER = 2;
-        private const int COMMAND_LABEL = 14;
-        private const int PULSE_NUMBER = 28;
-        private const int PULSE_RATIO = 29;
+        internal const int COMMAND_TIMER = 2;
+        internal const int COMMAND_LABEL = 14;
+        internal const int PULSE_NUMBER = 28;
+        internal const int PULSE_RATIO = 29;
 
         // Output block offsets
-        private const int INPUT_CONFIG = 0;
-        private const int OUTPUT_FAIL_ACTION = 1;
+        internal const int INPUT_CONFIG = 0;
+        internal const int OUTPUT_FAIL_ACTION = 1;
         private const int IN_SOURCE_FILTER = 2;
         private const int IN_SOURCE_MASK = 3;
         private const int STOP_CONFIG = 4;
         private const int STOP_SOURCE_FILTER = 5;
         private const int STOP_SOURCE_MASK = 6;
-        private const int OUTPUT_THRESHOLD = 8;
-        private const int DETECTION_LATENCY = 10;
-        private const int OUTPUT_TYPE = 12;
-        private const int ACTION_ON_COM_LOST = 13;
+        internal const int OUTPUT_THRESHOLD = 8;
+        internal const int DETECTION_LATENCY = 10;
+        internal const int OUTPUT_TYPE = 12;
+        internal const int ACTION_ON_COM_LOST = 13;
         /// <summary>
         /// The output label fills the last 14 bytes of the 32-byte block, offsets 18 to 31.
         /// </summary>
-        private const int OUTPUT_LABEL = 18;
+        internal const int OUTPUT_LABEL = 18;
 
         // CAN configuration offsets
         private const int CAN_GLOBAL_PARAM = 0;

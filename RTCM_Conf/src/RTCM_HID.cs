@@ -122,7 +122,7 @@ namespace RTCM_Conf
                     byte[] OutputReportBuffer = new Byte[bufferSize + 1];
                    
                     OutputReportBuffer[0] = 0; // Report ID 0
-                    OutputReportBuffer[1] = 6; // Connect command,
+                    OutputReportBuffer[1] = (byte)CommandesHID.CMD_CONNECT;
 
                     _transferInProgress = true;
                     // Enable write
@@ -136,7 +136,7 @@ namespace RTCM_Conf
                     ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
                     // The module must echo command 6 followed by the identity bytes 'X','A','P';
                     // any other device with the same IDs is rejected.
-                    if (ret && (InputReportBuffer[1] == 6) && (InputReportBuffer[2] == 'X') && (InputReportBuffer[3] == 'A') && (InputReportBuffer[4] == 'P'))
+                    if (ret && (InputReportBuffer[1] == (byte)CommandesHID.CMD_CONNECT) && (InputReportBuffer[2] == 'X') && (InputReportBuffer[3] == 'A') && (InputReportBuffer[4] == 'P'))
                     {
                         ret = true;
                     }
@@ -170,7 +170,7 @@ namespace RTCM_Conf
                     byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                     OutputReportBuffer[0] = 0; // Report ID 0
-                    OutputReportBuffer[1] = 1; //EEPROM Write command
+                    OutputReportBuffer[1] = (byte)CommandesHID.CMD_EEPROM_WRITE;
                     // The 16-bit address goes little-endian: address 0x0108 becomes bytes 0x08,
                     // 0x01.
                     OutputReportBuffer[2] = (byte)(address & 0xFF);
@@ -192,7 +192,7 @@ namespace RTCM_Conf
                     ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
                     // Byte 1 echoes the command and byte 2 equal to 1 is taken as success; a failed
                     // send fails the write whatever the reply says.
-                    if (ret && (InputReportBuffer[1] == 1) && (InputReportBuffer[2] == 1))
+                    if (ret && (InputReportBuffer[1] == (byte)CommandesHID.CMD_EEPROM_WRITE) && (InputReportBuffer[2] == 1))
                     {
                         ret = true;
                     }
@@ -226,7 +226,7 @@ namespace RTCM_Conf
                     byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                     OutputReportBuffer[0] = 0; // Report ID 0
-                    OutputReportBuffer[1] = 2; //EEPROM Write 32 bytes command
+                    OutputReportBuffer[1] = (byte)CommandesHID.CMD_EEPROM_WRITE_PAGE;
                     OutputReportBuffer[2] = page;
 
                     // Exactly 32 bytes are taken, so data must hold at least 32 entries or an
@@ -248,7 +248,7 @@ namespace RTCM_Conf
                     byte[] InputReportBuffer = new Byte[bufferSize + 1];
 
                     ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
-                    if (ret && (InputReportBuffer[1] == 2) && (InputReportBuffer[2] == 1))
+                    if (ret && (InputReportBuffer[1] == (byte)CommandesHID.CMD_EEPROM_WRITE_PAGE) && (InputReportBuffer[2] == 1))
                     {
                         ret = true;
                     }
@@ -281,7 +281,7 @@ namespace RTCM_Conf
                     byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                     OutputReportBuffer[0] = 0; // Report ID 0
-                    OutputReportBuffer[1] = 4; //EEPROM read 32 bytes command
+                    OutputReportBuffer[1] = (byte)CommandesHID.CMD_EEPROM_READ_PAGE;
                     OutputReportBuffer[2] = page;
 
                     _transferInProgress = true;
@@ -297,7 +297,7 @@ namespace RTCM_Conf
 
                     ret = _myHid.GetInputReportViaControlTransfer(_hidHandle, ref InputReportBuffer) && ret;
                     // On success ret is already true from the read and is left as is.
-                    if (ret && (InputReportBuffer[1] == 4) && (InputReportBuffer[2] == 1))
+                    if (ret && (InputReportBuffer[1] == (byte)CommandesHID.CMD_EEPROM_READ_PAGE) && (InputReportBuffer[2] == 1))
                     {
 
                         // The page body follows the echoed command and status bytes, hence the
@@ -350,7 +350,7 @@ namespace RTCM_Conf
                         byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                         OutputReportBuffer[0] = 0; // Report ID 0
-                        OutputReportBuffer[1] = 7; // GET_STATUS
+                        OutputReportBuffer[1] = (byte)CommandesHID.CMD_STATUS;
 
                         _transferInProgress = true;
                         // Enable write
@@ -373,7 +373,7 @@ namespace RTCM_Conf
                         LastCMD = CommandesHID.CMD_CONNECT;
                     }
 
-                    if ((ret == true) && (InputReportBuffer[1] == 7))
+                    if ((ret == true) && (InputReportBuffer[1] == (byte)CommandesHID.CMD_STATUS))
                     {
                         // The reply body starts at index 2, after the report ID and the echoed
                         // command byte; 126 bytes fill the rest of the 128-byte report, so data
@@ -414,7 +414,7 @@ namespace RTCM_Conf
                         byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                         OutputReportBuffer[0] = 0; // Report ID 0
-                        OutputReportBuffer[1] = 8; // GET_STATUS_CURRENTS
+                        OutputReportBuffer[1] = (byte)CommandesHID.CMD_STATUS_CURRENTS;
 
                         _transferInProgress = true;
                         // Enable write
@@ -434,7 +434,7 @@ namespace RTCM_Conf
                         LastCMD = CommandesHID.CMD_CONNECT;
                     }
 
-                    if ((ret == true) && (InputReportBuffer[1] == 8))
+                    if ((ret == true) && (InputReportBuffer[1] == (byte)CommandesHID.CMD_STATUS_CURRENTS))
                     {
                         // Unlike GetStatus, this copies from index 0, so data[0] is the report ID
                         // and data[1] the echoed command 8; callers index the currents with that
@@ -690,7 +690,7 @@ namespace RTCM_Conf
             bool ret;
             // EEPROM byte 8 holds the configuration version; writing 0 and then resetting makes
             // the module restart with a cleared version.
-            ret = SendEEPROM1(8, 0);
+            ret = SendEEPROM1(RTCM_Config.CONFIG_VERSION, 0);
             if(ret)
             {
                 ret = SendResetCommandToRTCM();
@@ -701,7 +701,7 @@ namespace RTCM_Conf
         public bool SetConfigVersionOnRTCM(byte configVersion)
         {
             bool ret;
-            ret = SendEEPROM1(8, configVersion);
+            ret = SendEEPROM1(RTCM_Config.CONFIG_VERSION, configVersion);
 
             return ret;
         }
@@ -710,7 +710,7 @@ namespace RTCM_Conf
         {
             byte data = 0;
             // A failed read answers 0, which is never a listed version.
-            GetEEPROM1(8, ref data);
+            GetEEPROM1(RTCM_Config.CONFIG_VERSION, ref data);
             return data;
         }
 
@@ -746,7 +746,7 @@ namespace RTCM_Conf
         internal byte[] GetConfigFromRTCM(ProgressBar Pb)
         {
             bool ret;
-            byte[] configTab = new byte[4096];
+            byte[] configTab = new byte[RTCM_Config.CONFIG_SIZE];
             byte[] testTab = new byte[32];
 
             for (int idx =0; idx < (configTab.Length/32); idx ++)
@@ -779,7 +779,7 @@ namespace RTCM_Conf
                     byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                     OutputReportBuffer[0] = 0; // Report ID 0
-                    OutputReportBuffer[1] = 9; // RESET command
+                    OutputReportBuffer[1] = (byte)CommandesHID.CMD_RESET_MICRO;
 
                     _transferInProgress = true;
                     // Enable write
@@ -813,7 +813,7 @@ namespace RTCM_Conf
                     byte[] OutputReportBuffer = new Byte[bufferSize + 1];
 
                     OutputReportBuffer[0] = 0;          // Report ID 0
-                    OutputReportBuffer[1] = 10;         // FORCE OUTPUT command
+                    OutputReportBuffer[1] = (byte)CommandesHID.CMD_FORCE_OUTPUT;
                     OutputReportBuffer[2] = idOutput;   // ID_OUPUT
                     // The state is sent as its raw enum value, so the enum values must match the
                     // module's numbering.

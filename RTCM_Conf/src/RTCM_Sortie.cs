@@ -506,33 +506,33 @@ namespace RTCM_Conf
             switch (Start)
             {
                 case START_CONDITION.SC_INACTIVE:
-                    adr[0] = 0;
+                    adr[RTCM_Config.INPUT_CONFIG] = (Byte)START_CONFIG.SCFG_INACTIVE;
                     break;
                 case START_CONDITION.SC_AUTO:
-                    adr[0] = 1;
+                    adr[RTCM_Config.INPUT_CONFIG] = (Byte)START_CONFIG.SCFG_AUTO;
                     break;
                 case START_CONDITION.SC_CMD:
                     // Command start: the first of the command banks, so it differs from inactive.
-                    adr[0] = (Byte)START_CONFIG.SCFG_PHYS;
+                    adr[RTCM_Config.INPUT_CONFIG] = (Byte)START_CONFIG.SCFG_PHYS;
                     break;
             }
             // Enum casts to Byte keep only the low 8 bits, so every enum packed here must have
             // underlying values of 255 or less.
-            adr[1] = (Byte)Fail;
-            adr[10] = (Byte)OCLatency;
+            adr[RTCM_Config.OUTPUT_FAIL_ACTION] = (Byte)Fail;
+            adr[RTCM_Config.DETECTION_LATENCY] = (Byte)OCLatency;
             // The current limit uses the enum that matches the output type, and the same byte 8
             // serves both types. This must agree with the box chosen in ShowSubMenu and with
             // Mbseuil_MouseDown.
             if (Type == TypeSortie.HP)
             {
-                adr[8] = (Byte)SeuilH;
+                adr[RTCM_Config.OUTPUT_THRESHOLD] = (Byte)SeuilH;
             }
             else
             {
-                adr[8] = (Byte)SeuilM;
+                adr[RTCM_Config.OUTPUT_THRESHOLD] = (Byte)SeuilM;
             }
-            adr[12] = (Byte)Type;
-            adr[13] = (Byte)NoCAN;
+            adr[RTCM_Config.OUTPUT_TYPE] = (Byte)Type;
+            adr[RTCM_Config.ACTION_ON_COM_LOST] = (Byte)NoCAN;
 
             // The name field is fixed at 14 bytes, ending at index 31, the last byte of the block.
             // Longer names are cut to their first 14 characters, shorter ones are zero-padded.
@@ -542,11 +542,11 @@ namespace RTCM_Conf
             {
                 if (i < UserName.Length)
                 {
-                    adr[18 + i] = (Byte)UserName[i];
+                    adr[RTCM_Config.OUTPUT_LABEL + i] = (Byte)UserName[i];
                 }
                 else
                 {
-                    adr[18 + i] = 0;
+                    adr[RTCM_Config.OUTPUT_LABEL + i] = 0;
                 }
 
             }
