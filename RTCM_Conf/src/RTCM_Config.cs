@@ -779,7 +779,7 @@ namespace RTCM_Conf
             //TRAME RPM
             try
             {
-                TrameCAN tcan = listTramesCAN.First(item => item.id == (int)_trameRPM);
+                TrameCAN tcan = listTramesCAN.First(item => item.id == _trameRPM);
                 // The RPM frame is stored as its position in listTramesCAN. If no frame has that
                 // id, First throws and position 0 is written.
                 tabConfig[CAN_CONFIGURATION_BASE + CAN_FRAME] = (byte)listTramesCAN.IndexOf(tcan);
@@ -902,9 +902,9 @@ namespace RTCM_Conf
             // All three CAN-related counts (extended variables, CAN commands, CAN-analog commands)
             // come from header byte 7, and the analog count is fixed at 2. Byte 6 is written on
             // export but never read back.
-            CreateElements((int)TabConfig[NB_ACTION_CAN], (int)TabConfig[NB_CHANNELS_MP], (int)TabConfig[NB_CHANNELS_HP],
-                            (int)TabConfig[NB_ACTION_PHYS], (int)TabConfig[NB_ACTION_MULTI], (int)TabConfig[NB_ACTION_CAN],
-                            2, (int)TabConfig[NB_ACTION_CAN]);
+            CreateElements(TabConfig[NB_ACTION_CAN], TabConfig[NB_CHANNELS_MP], TabConfig[NB_CHANNELS_HP],
+                            TabConfig[NB_ACTION_PHYS], TabConfig[NB_ACTION_MULTI], TabConfig[NB_ACTION_CAN],
+                            2, TabConfig[NB_ACTION_CAN]);
 
             //*** MULTIPLEX
             for (i = 0; i < _nbCmdMulti; i++)

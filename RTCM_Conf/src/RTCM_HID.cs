@@ -639,13 +639,10 @@ namespace RTCM_Conf
 
                         if (_myHid.Capabilities.InputReportByteLength > 0)
                         {
-                            byte[] InputReportBuffer = new byte[_myHid.Capabilities.InputReportByteLength];
                             // The FileStream wraps the same handle, so CloseCommunications closes
                             // it first before the handle itself.
-                            _deviceData = new FileStream(_hidHandle, FileAccess.ReadWrite, InputReportBuffer.Length, false);
+                            _deviceData = new FileStream(_hidHandle, FileAccess.ReadWrite, _myHid.Capabilities.InputReportByteLength, false);
                         }
-
-                        int OutputReportByteLength = (int)_myHid.Capabilities.OutputReportByteLength;
 
                         // Flush any waiting reports in the input buffer.
                         _myHid.FlushQueue(_hidHandle);
@@ -700,10 +697,7 @@ namespace RTCM_Conf
 
         public bool SetConfigVersionOnRTCM(byte configVersion)
         {
-            bool ret;
-            ret = SendEEPROM1(RTCM_Config.CONFIG_VERSION, configVersion);
-
-            return ret;
+            return SendEEPROM1(RTCM_Config.CONFIG_VERSION, configVersion);
         }
 
         public byte GetConfigVersionOnRTCM()

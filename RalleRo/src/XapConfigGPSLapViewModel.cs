@@ -149,8 +149,8 @@ namespace RalleRo
                             binWr.Write(circuit.Inter4.headPointLong);
                             // Lap times are sent in milliseconds, so 1 mn 25 s gives 60000 + 25000
                             // = 85000.
-                            binWr.Write(Convert.ToInt32(circuit.LapTimeMinMn * 60 * 1000 + circuit.LapTimeMinSec * 1000));
-                            binWr.Write(Convert.ToInt32(circuit.LapTimeMaxMn * 60 * 1000 + circuit.LapTimeMaxSec * 1000));
+                            binWr.Write(circuit.LapTimeMinMn * 60 * 1000 + circuit.LapTimeMinSec * 1000);
+                            binWr.Write(circuit.LapTimeMaxMn * 60 * 1000 + circuit.LapTimeMaxSec * 1000);
 
                             // Convert.ToByte throws for values outside 0 to 255, which ends the
                             // export in the catch.
@@ -199,8 +199,8 @@ namespace RalleRo
                         binWr.Write(CircuitConfig[this.CurrentCircuit].Inter4.startPointLong);
                         binWr.Write(CircuitConfig[this.CurrentCircuit].Inter4.headPointLat);
                         binWr.Write(CircuitConfig[this.CurrentCircuit].Inter4.headPointLong);
-                        binWr.Write(Convert.ToInt32(CircuitConfig[this.CurrentCircuit].LapTimeMinMn * 60 * 1000 + CircuitConfig[this.CurrentCircuit].LapTimeMinSec * 1000));
-                        binWr.Write(Convert.ToInt32(CircuitConfig[this.CurrentCircuit].LapTimeMaxMn * 60 * 1000 + CircuitConfig[this.CurrentCircuit].LapTimeMaxSec * 1000));
+                        binWr.Write(CircuitConfig[this.CurrentCircuit].LapTimeMinMn * 60 * 1000 + CircuitConfig[this.CurrentCircuit].LapTimeMinSec * 1000);
+                        binWr.Write(CircuitConfig[this.CurrentCircuit].LapTimeMaxMn * 60 * 1000 + CircuitConfig[this.CurrentCircuit].LapTimeMaxSec * 1000);
 
                         binWr.Write(Convert.ToByte(CircuitConfig[this.CurrentCircuit].GPSLapDelimiter));
 
@@ -248,8 +248,8 @@ namespace RalleRo
                         binWr.Write(CircuitConfig[lapToExport].Inter4.startPointLong);
                         binWr.Write(CircuitConfig[lapToExport].Inter4.headPointLat);
                         binWr.Write(CircuitConfig[lapToExport].Inter4.headPointLong);
-                        binWr.Write(Convert.ToInt32(CircuitConfig[lapToExport].LapTimeMinMn * 60 * 1000 + CircuitConfig[lapToExport].LapTimeMinSec * 1000));
-                        binWr.Write(Convert.ToInt32(CircuitConfig[lapToExport].LapTimeMaxMn * 60 * 1000 + CircuitConfig[lapToExport].LapTimeMaxSec * 1000));
+                        binWr.Write(CircuitConfig[lapToExport].LapTimeMinMn * 60 * 1000 + CircuitConfig[lapToExport].LapTimeMinSec * 1000);
+                        binWr.Write(CircuitConfig[lapToExport].LapTimeMaxMn * 60 * 1000 + CircuitConfig[lapToExport].LapTimeMaxSec * 1000);
 
                         binWr.Write(Convert.ToByte(CircuitConfig[lapToExport].GPSLapDelimiter));
 

@@ -215,7 +215,7 @@ namespace RalleRo
                         binWr.Write(Convert.ToByte(dataVal.OpenCanSize));
                         binWr.Write(Convert.ToByte(dataVal.OpenCanSigned));
                         binWr.Write(Convert.ToByte(dataVal.OpenCanOrder));
-                        binWr.Write(Convert.ToInt32(dataVal.OpenCanMask));
+                        binWr.Write(dataVal.OpenCanMask);
                         binWr.Write(Convert.ToByte(dataVal.OpenCanOffset));
 
                         binWr.Write(Convert.ToByte(dataVal.PosMode));
@@ -229,7 +229,7 @@ namespace RalleRo
                             // DataSource is used as an index into the source list. Any failure,
                             // such as an index out of range, writes code 0, so the record keeps
                             // its size and the export continues.
-                            binWr.Write(Convert.ToUInt16(DataSourceItems.ListDataSourceItems[(int)dataVal.DataSource].Code));
+                            binWr.Write(Convert.ToUInt16(DataSourceItems.ListDataSourceItems[dataVal.DataSource].Code));
                         }
                         catch (Exception)
                         {

@@ -77,7 +77,7 @@ namespace RalleRo
                     BinaryWriter writer = new BinaryWriter(fs, System.Text.Encoding.UTF8);
 
                     //  Header for files format identification
-                    writer.Write((Int32)0x00504158);
+                    writer.Write(0x00504158);
 
                     //  Header to specify export origin
                     System.Text.UTF8Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(byteArray, 0);
@@ -88,7 +88,7 @@ namespace RalleRo
 
                     // The layout so far is a 4-byte format id, a 16-byte origin block and this
                     // 4-byte row count, so the first row starts at byte 24.
-                    writer.Write((Int32)ListeEnumerationTable.Count);
+                    writer.Write(ListeEnumerationTable.Count);
                     // Each row is ten value/text pairs, in order 1 to 10. The texts alone take 160
                     // bytes per row.
                     foreach (var sign in ListeEnumerationTable)

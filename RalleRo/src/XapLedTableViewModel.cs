@@ -113,7 +113,7 @@ namespace RalleRo
                     BinaryWriter writer = new BinaryWriter(fs, System.Text.Encoding.UTF8);
 
                     //  Header for files format identification
-                    writer.Write((Int32)0x00504158);
+                    writer.Write(0x00504158);
 
                     //  Header to specify export origin
                     System.Text.UTF8Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(stringByteArray, 0);
@@ -123,21 +123,19 @@ namespace RalleRo
                     Array.Clear(stringByteArray, 0, stringByteArray.Length);
 
                     //  Configuration des LEDs
-                    writer.Write((Int32)ListeLedTable.Count);
+                    writer.Write(ListeLedTable.Count);
                     foreach (var sign in ListeLedTable)
                     {
                         writer.Write(sign.Type);
-                        // A Convert call throws when a value does not fit its target type. That
-                        // aborts the export and leaves a partly written file.
-                        writer.Write(Convert.ToInt32(sign.BindingData));
-                        writer.Write(Convert.ToInt32(sign.BindingDiag));
-                        writer.Write(Convert.ToInt32(sign.BindingMsg));
+                        writer.Write(sign.BindingData);
+                        writer.Write(sign.BindingDiag);
+                        writer.Write(sign.BindingMsg);
                         writer.Write(sign.Trigger1);
                         writer.Write(sign.Trigger2);
                         writer.Write(sign.ColorT0);
                         writer.Write(sign.ColorT1);
                         writer.Write(sign.ColorT2);
-                        writer.Write(Convert.ToInt32(sign.BlinkPeriod));
+                        writer.Write(sign.BlinkPeriod);
                         writer.Write(sign.BlinkTreshold);
                         // Priority and ActParam are written as 2-byte UInt16 values, so they must
                         // be between 0 and 65535.
@@ -146,7 +144,7 @@ namespace RalleRo
                     }
 
                     //  Configuration des activations de LEDs
-                    writer.Write((Int32)ListeLedActivationTable.Count);
+                    writer.Write(ListeLedActivationTable.Count);
                     foreach (var sign in ListeLedActivationTable)
                     {
                         // Each activation row is exactly 16 bytes, one byte per LED. Every value
@@ -170,20 +168,20 @@ namespace RalleRo
                     }
 
                     //  Configuration des boutons
-                    writer.Write((Int32)ListeButtonTable.Count);
+                    writer.Write(ListeButtonTable.Count);
                     foreach (var sign in ListeButtonTable)
                     {
                         // Button rows use a shorter layout than LED rows: they have no BindingMsg,
                         // Priority or ActParam.
                         writer.Write(sign.Type);
-                        writer.Write(Convert.ToInt32(sign.BindingData));
-                        writer.Write(Convert.ToInt32(sign.BindingDiag));
+                        writer.Write(sign.BindingData);
+                        writer.Write(sign.BindingDiag);
                         writer.Write(sign.Trigger1);
                         writer.Write(sign.Trigger2);
                         writer.Write(sign.ColorT0);
                         writer.Write(sign.ColorT1);
                         writer.Write(sign.ColorT2);
-                        writer.Write(Convert.ToInt32(sign.BlinkPeriod));
+                        writer.Write(sign.BlinkPeriod);
                         writer.Write(sign.BlinkTreshold);
                     }
 

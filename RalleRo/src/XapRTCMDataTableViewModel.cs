@@ -84,7 +84,7 @@ namespace RalleRo
                     BinaryWriter writer = new BinaryWriter(fs, System.Text.Encoding.UTF8);
 
                     //  Header for files format identification
-                    writer.Write((Int32)0x00504158);
+                    writer.Write(0x00504158);
 
                     //  Header to specify export origin
                     System.Text.UTF8Encoding.UTF8.GetBytes(XapPath.XAP_EXPORT).CopyTo(stringByteArray, 0);
@@ -126,16 +126,16 @@ namespace RalleRo
                             writer.Write(sign.N);
                             writer.Write(sign.WH);
                             writer.Write(sign.AH);
-                            writer.Write(Convert.ToInt32(sign.SrcAlert));
+                            writer.Write(sign.SrcAlert);
                             writer.Write(sign.TrigAlert);
                             writer.Write(sign.DelayA);
                             writer.Write(sign.TempoA);
                             writer.Write(sign.PriorA);
-                            writer.Write(Convert.ToInt32(sign.DiagAL));
-                            writer.Write(Convert.ToInt32(sign.DiagWL));
-                            writer.Write(Convert.ToInt32(sign.DiagD));
-                            writer.Write(Convert.ToInt32(sign.DiagWH));
-                            writer.Write(Convert.ToInt32(sign.DiagAH));
+                            writer.Write(sign.DiagAL);
+                            writer.Write(sign.DiagWL);
+                            writer.Write(sign.DiagD);
+                            writer.Write(sign.DiagWH);
+                            writer.Write(sign.DiagAH);
                             writer.Write(Convert.ToInt32(sign.ConvType));
                             writer.Write(sign.Gain);
                             writer.Write(sign.Offset);
@@ -151,18 +151,18 @@ namespace RalleRo
                             writer.Write(sign.TrsholdY5);
                             writer.Write(sign.TrsholdX6);
                             writer.Write(sign.TrsholdY6);
-                            writer.Write(Convert.ToInt32(sign.OpenCanTrame));
-                            writer.Write(Convert.ToInt32(sign.OpenCanSize));
+                            writer.Write(sign.OpenCanTrame);
+                            writer.Write(sign.OpenCanSize);
                             writer.Write(Convert.ToInt32(sign.OpenCanSigned));
                             writer.Write(Convert.ToInt32(sign.OpenCanOrder));
-                            writer.Write(Convert.ToInt32(sign.OpenCanMask));
-                            writer.Write(Convert.ToInt32(sign.OpenCanOffset));
-                            writer.Write(Convert.ToInt32(sign.PosMode));
-                            writer.Write(Convert.ToInt32(sign.OpenCanPos));
-                            writer.Write(Convert.ToInt32(sign.FreqAcq));
+                            writer.Write(sign.OpenCanMask);
+                            writer.Write(sign.OpenCanOffset);
+                            writer.Write(sign.PosMode);
+                            writer.Write(sign.OpenCanPos);
+                            writer.Write(sign.FreqAcq);
                             writer.Write(sign.Arrondi);
                             writer.Write(sign.FiltreFC);
-                            writer.Write(Convert.ToInt32(sign.DataSource));
+                            writer.Write(sign.DataSource);
                         }
                     }
 
