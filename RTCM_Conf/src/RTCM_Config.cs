@@ -742,16 +742,16 @@ namespace RTCM_Conf
             // below depends on that, so this loop must stay last before it. Only 16 slots fit
             // before the end of the image. A write past 4096 throws, is caught, and that frame is
             // left out.
-            foreach (TrameCAN vcf in listTramesCAN)
+            foreach (TrameCAN trame in listTramesCAN)
             {
                 try
                 {
                     // Each frame id takes 4 bytes, low byte first. For example, 0x18FF1234 is
                     // stored as 34 12 FF 18.
-                    tabConfig[(CAN_FRAME_BASE + (4 * i))] = (byte)((vcf.id & 0x000000FF) >> 0);
-                    tabConfig[(CAN_FRAME_BASE + (4 * i)) + 1] = (byte)((vcf.id & 0x0000FF00) >> 8);
-                    tabConfig[(CAN_FRAME_BASE + (4 * i)) + 2] = (byte)((vcf.id & 0x00FF0000) >> 16);
-                    tabConfig[(CAN_FRAME_BASE + (4 * i)) + 3] = (byte)((vcf.id & 0xFF000000) >> 24);
+                    tabConfig[(CAN_FRAME_BASE + (4 * i))] = (byte)((trame.id & 0x000000FF) >> 0);
+                    tabConfig[(CAN_FRAME_BASE + (4 * i)) + 1] = (byte)((trame.id & 0x0000FF00) >> 8);
+                    tabConfig[(CAN_FRAME_BASE + (4 * i)) + 2] = (byte)((trame.id & 0x00FF0000) >> 16);
+                    tabConfig[(CAN_FRAME_BASE + (4 * i)) + 3] = (byte)((trame.id & 0xFF000000) >> 24);
                     i++;
                 }
                 catch (Exception) { }

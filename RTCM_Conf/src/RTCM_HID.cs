@@ -711,7 +711,7 @@ namespace RTCM_Conf
         public bool SendConfigToRTCM(byte[] tab, ProgressBar Pb)
         {
             bool ret = false;
-            byte[] testTab = new byte[32];
+            byte[] pageTab = new byte[32];
 
             Pb.Value = 0;
 
@@ -719,8 +719,8 @@ namespace RTCM_Conf
             // are ignored. Any trailing bytes beyond a whole multiple of 32 are never sent.
             for (int idx = reserved_pages; idx < (tab.Length/32); idx++)
             {
-                Array.Copy(tab, idx * 32, testTab, 0, 32);
-                ret = SendEEPROM32((byte)idx, testTab);
+                Array.Copy(tab, idx * 32, pageTab, 0, 32);
+                ret = SendEEPROM32((byte)idx, pageTab);
                 if (ret == false)
                     break;
 
@@ -741,15 +741,15 @@ namespace RTCM_Conf
         {
             bool ret;
             byte[] configTab = new byte[RTCM_Config.CONFIG_SIZE];
-            byte[] testTab = new byte[32];
+            byte[] pageTab = new byte[32];
 
             for (int idx =0; idx < (configTab.Length/32); idx ++)
             {
                 // The page number is cast to byte, which holds for 4096/32 = 128 pages. A larger
                 // table would wrap page numbers past 255.
-                ret = GetEEPROM32((byte)idx, ref testTab);
+                ret = GetEEPROM32((byte)idx, ref pageTab);
                 // A failed page read gives no table (null), so a partial image is never applied.
-                Array.Copy(testTab, 0, configTab, idx * 32, 32);
+                Array.Copy(pageTab, 0, configTab, idx * 32, 32);
                 if (ret == false)
                     return null;
 

@@ -595,7 +595,7 @@ namespace RTCM_Conf
             b.Child = sp;
             HighlightedLabel l0 = new HighlightedLabel { Content = _name, DataContext = this, VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Center, FontWeight = FontWeights.DemiBold };
             sp.Children.Add(l0);
-            sp.Children.Add(CreePropertyBox("Démarrage", "StartStr", new MouseButtonEventHandler(Mb_MouseDown), 0));
+            sp.Children.Add(CreePropertyBox("Démarrage", "StartStr", new MouseButtonEventHandler(MbStart_MouseDown), 0));
             if (Type == TypeSortie.HP)
             {
                 sp.Children.Add(CreePropertyBox("Courant Max", "SeuilH", new MouseButtonEventHandler(Mbseuil_MouseDown), 0));
@@ -950,7 +950,7 @@ namespace RTCM_Conf
         /// Cycles AUTO to CMD to INACTIVE and back to AUTO. Any value outside these three goes to
         /// AUTO.
         /// </summary>
-        private void Mb_MouseDown(object sender, MouseButtonEventArgs e)
+        private void MbStart_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (this.Start == START_CONDITION.SC_AUTO)
             {

@@ -52,7 +52,7 @@ namespace RTCM_Conf
             lb.FontWeight = FontWeights.DemiBold;
             panel.Children.Add(lb);
 
-            panel.Children.Add(CreePropertyBox("Démarrage", "StartStr", Mb_MouseDown));
+            panel.Children.Add(CreePropertyBox("Démarrage", "StartStr", MbStart_MouseDown));
 
             // HP outputs bind to SeuilH and the others to SeuilM. The click handler makes the same
             // choice, so the two must stay in step.
@@ -64,26 +64,26 @@ namespace RTCM_Conf
             panel.Children.Add(CreePropertyBox("CAN absent", "NoCAN", MbNoCAN_MouseDown));
             panel.Children.Add(CreePropertyBox("Tps Lat. CC", "OCLatency", MbOCLatency_MouseDown));
 
-            Button CommandButton = new Button();
-            CommandButton.Name = "btnForceOutput";
-            CommandButton.Content = "Force ON/OFF";
-            CommandButton.Background = Brushes.White;
-            CommandButton.BorderBrush = Brushes.BlueViolet;
-            CommandButton.BorderThickness = new Thickness(1);
-            CommandButton.Width = 80;
-            CommandButton.Click += new RoutedEventHandler(BtnForceOutput_Click);
-            panel.Children.Add(CommandButton);
+            Button btnForceOutput = new Button();
+            btnForceOutput.Name = "btnForceOutput";
+            btnForceOutput.Content = "Force ON/OFF";
+            btnForceOutput.Background = Brushes.White;
+            btnForceOutput.BorderBrush = Brushes.BlueViolet;
+            btnForceOutput.BorderThickness = new Thickness(1);
+            btnForceOutput.Width = 80;
+            btnForceOutput.Click += new RoutedEventHandler(BtnForceOutput_Click);
+            panel.Children.Add(btnForceOutput);
 
             //Autre bouton
-            Button CommandButton2 = new Button();
-            CommandButton2.Name = "btnOK";
-            CommandButton2.Content = "OK";
-            CommandButton2.Background = Brushes.White;
-            CommandButton2.BorderBrush = Brushes.BlueViolet;
-            CommandButton2.BorderThickness = new Thickness(1);
-            CommandButton2.Width = 80;
-            CommandButton2.Click += new RoutedEventHandler(RTCM_Sortie_OKClick);
-            panel.Children.Add(CommandButton2);
+            Button btnOK = new Button();
+            btnOK.Name = "btnOK";
+            btnOK.Content = "OK";
+            btnOK.Background = Brushes.White;
+            btnOK.BorderBrush = Brushes.BlueViolet;
+            btnOK.BorderThickness = new Thickness(1);
+            btnOK.Width = 80;
+            btnOK.Click += new RoutedEventHandler(RTCM_Sortie_OKClick);
+            panel.Children.Add(btnOK);
 
             // The lists are filled before the combo sources are set; neither step depends on the
             // other.
@@ -481,7 +481,7 @@ namespace RTCM_Conf
         /// Start cycles AUTO → CMD → INACTIVE → AUTO. Any other value is treated like INACTIVE and
         /// goes back to AUTO.
         /// </summary>
-        private void Mb_MouseDown(object sender, MouseButtonEventArgs e)
+        private void MbStart_MouseDown(object sender, MouseButtonEventArgs e)
         {
             if (Sortie.Start == START_CONDITION.SC_AUTO)
                 Sortie.Start = START_CONDITION.SC_CMD;
